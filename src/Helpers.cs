@@ -97,8 +97,7 @@ namespace Symenex.Ribbon.Common
             if (help == null)
                 return;
 
-            // The count comes from the resolved help folder, while the menu items are listed from
-            // helpFilesDirectory as given. The two can differ.
+            // The count and the menu items both come from the resolved help folder.
             string[] filesPdf = Directory.GetFiles(help.FullName, "*.pdf");
 
             if (filesPdf.Length > 1)
@@ -121,7 +120,7 @@ namespace Symenex.Ribbon.Common
 
                         this._helpFilesContextMenu = new System.Windows.Forms.ContextMenu();
 
-                        foreach (string fileHelp in Directory.GetFiles(helpFilesDirectory, "*.pdf"))
+                        foreach (string fileHelp in filesPdf)
                         {
                             string fileName = Path.GetFileNameWithoutExtension(fileHelp);
 
@@ -2604,18 +2603,19 @@ namespace Symenex.Ribbon.Common
             }
 
             IntPtr ptr = bmpData.Scan0;
-            // The byte count assumes rows with no padding. For 24bpp the stride is rounded up to 4
-            // bytes, so for widths not divisible by 4 the walk drifts off the pixel boundaries. A
-            // 16×16 image has a stride of 48 and is covered exactly.
-            int bytes = bmp.Width * bmp.Height * byteManagerPorPixel;
+            // Each row is padded to the stride, so whole strides are copied.
+            int bytes = bmpData.Stride * bmp.Height;
             byte[] arreglo = new byte[bytes];
 
             System.Runtime.InteropServices.Marshal.Copy(ptr, arreglo, 0, bytes);
 
 
-            // For formats not in the switch the step is 0, and this loop would never advance.
-            for (int i = 0; i < arreglo.Length; i += byteManagerPorPixel)
+            // Each pixel's offset is its row times the stride plus its column, so the padding at
+            // the end of a row is skipped. Formats not in the switch have no step and are left as
+            // they are.
+            for (int intPixel = 0; byteManagerPorPixel > 0 && intPixel < bmp.Width * bmp.Height; intPixel++)
             {
+                int i = (intPixel / bmp.Width) * bmpData.Stride + (intPixel % bmp.Width) * byteManagerPorPixel;
                 switch (bmp.PixelFormat)
                 {
                     case PixelFormat.Format48bppRgb:
@@ -2678,8 +2678,8 @@ namespace Symenex.Ribbon.Common
         }
 
         /// <summary>
-        /// With a mask the colour image is fetched first and then masked, so the cache holds both
-        /// the colour image and, under a separate key, the masked one.
+        /// With a mask the colour image is fetched first and a copy of it is masked, so the cached
+        /// colour image stays as it was.
         /// </summary>
         public static System.Drawing.Image GetImage(XmlElement xmlElement, bool boolMask)
         {
@@ -2690,8 +2690,10 @@ namespace Symenex.Ribbon.Common
                 image = Helpers.GetImage(xmlElement, stringImageName, !boolMask);
                 if (image != null)
                 {
-                    System.Drawing.Bitmap bmp = (Bitmap)image;
+                    // The colour image is cached and shared, so the mask is made on a copy.
+                    System.Drawing.Bitmap bmp = (Bitmap)image.Clone();
                     Helpers.SetMask(ref bmp);
+                    image = bmp;
                 }
                 else
                     image = Helpers.GetImage(xmlElement, stringImageName, boolMask);
@@ -2716,7 +2718,7 @@ namespace Symenex.Ribbon.Common
                 if (xmlAttribute != null && xmlAttribute.Value.Length > 0)
                     image = Helpers.GetImage(null, Helpers.GetAttributeValueByNames(xmlElement, "image"), stringDefaultImageName, boolMask);
                 else
-                    image = Helpers.GetImage(string.Empty, false);
+                    image = Helpers.GetImage(stringDefaultImageName, false);
             }
             return image;
         }
@@ -3217,8 +3219,8 @@ namespace Symenex.Ribbon.Common
 
                 if (!System.IO.Directory.Exists(stringDirectory))
                 {
-                    System.Uri urlLocation = new Uri(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase));
-                    stringDirectory = urlLocation.LocalPath;
+                    System.Uri urlLocation = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
+                    stringDirectory = System.IO.Path.GetDirectoryName(urlLocation.LocalPath);
 
                     DirectoryInfo applicationDirectory = new DirectoryInfo(stringDirectory);
 
@@ -3245,8 +3247,8 @@ namespace Symenex.Ribbon.Common
                 string stringDirectory = System.IO.Path.GetDirectoryName(stringPath);
                 if (!System.IO.Directory.Exists(stringDirectory))
                 {
-                    System.Uri urlLocation = new Uri(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase));
-                    stringDirectory = urlLocation.LocalPath;
+                    System.Uri urlLocation = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
+                    stringDirectory = System.IO.Path.GetDirectoryName(urlLocation.LocalPath);
 
                     DirectoryInfo applicationDirectory = new DirectoryInfo(stringDirectory);
 
@@ -3272,8 +3274,8 @@ namespace Symenex.Ribbon.Common
             string stringDirectory = System.IO.Path.GetDirectoryName(stringPath);
             if (!System.IO.Directory.Exists(stringDirectory))
             {
-                System.Uri urlLocation = new Uri(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase));
-                stringDirectory = urlLocation.LocalPath;
+                System.Uri urlLocation = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
+                stringDirectory = System.IO.Path.GetDirectoryName(urlLocation.LocalPath);
 
                 DirectoryInfo applicationDirectory = new DirectoryInfo(stringDirectory);
 
@@ -3314,7 +3316,7 @@ namespace Symenex.Ribbon.Common
                     {
                         xmlAttributeID = listObjectNodes[intObject].Attributes["Id"];
                         if (xmlAttributeID == null)
-                            xmlAttributeID = listObjectNodes[intObject].Attributes["Id"];
+                            xmlAttributeID = listObjectNodes[intObject].Attributes["id"];
                     }
                     if (xmlAttributeID != null)
                     {

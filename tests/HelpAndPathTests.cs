@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Symenex.Ribbon.Common.Tests
+{
+    public class HelpAndPathTests
+    {
+        private static readonly string _stringLibraryFolder = Path.GetDirectoryName(new Uri(typeof(Helpers).Assembly.CodeBase).LocalPath);
+
+        [Fact]
+        public void HelpMenuListsThePdfsOfTheResolvedFolder()
+        {
+            // One level above the library, where the current directory is not.
+            string stringFolder = Path.Combine(Directory.GetParent(_stringLibraryFolder).FullName, "HelpMenuTest");
+            Directory.CreateDirectory(stringFolder);
+            File.WriteAllText(Path.Combine(stringFolder, "Guide.pdf"), string.Empty);
+            File.WriteAllText(Path.Combine(stringFolder, "Reference.pdf"), string.Empty);
+            Helpers helpers = new Helpers();
+            List<string> listItems = new List<string>();
+
+            // ContextMenu.Show is modal: once the menu is up, its items are read and it is closed
+            // on its own thread.
+            Thread thread = new Thread(() =>
+            {
+                for (int intWait = 0; intWait < 100 && System.Windows.Forms.Application.OpenForms.Count == 0; intWait++)
+                    Thread.Sleep(100);
+                System.Windows.Forms.Application.OpenForms[0].BeginInvoke((MethodInvoker)delegate
+                {
+                    ContextMenu contextMenu = (ContextMenu)typeof(Helpers).GetField("_helpFilesContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(helpers);
+                    foreach (MenuItem menuItem in contextMenu.MenuItems)
+                        listItems.Add((string)menuItem.Tag);
+                    typeof(ContextMenu).GetMethod("Hide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(contextMenu, null);
+                });
+            });
+            thread.IsBackground = true;
+            thread.Start();
+
+            helpers.ShowHelpFilesMenu("HelpMenuTest");
+
+            listItems.Sort();
+            Assert.Equal(new string[] { Path.Combine(stringFolder, "Guide.pdf"), Path.Combine(stringFolder, "Reference.pdf") }, listItems);
+        }
+
+        [Fact]
+        public void RelativeFilePathResolvesAboveTheLibraryFolder()
+        {
+            string stringExpected = Path.Combine(Directory.GetParent(_stringLibraryFolder).FullName, @"Help\Guide.pdf");
+
+            Assert.Equal(stringExpected, Helpers.ResolveFilePathParameter(@"Help\Guide.pdf"));
+        }
+    }
+}
