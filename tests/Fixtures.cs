@@ -83,10 +83,15 @@ namespace Symenex.Ribbon.Common.Tests
         public static Application NewApplication(int intDocuments)
         {
             Application application = new Application();
-            object objectMissing = Type.Missing;
             for (int intDocument = 0; intDocument < intDocuments; intDocument++)
-                application.Documents.Add(ref objectMissing, ref objectMissing, ref objectMissing, ref objectMissing);
+                Fixtures.AddDocument(application);
             return application;
+        }
+
+        public static Document AddDocument(Application application)
+        {
+            object objectMissing = Type.Missing;
+            return application.Documents.Add(ref objectMissing, ref objectMissing, ref objectMissing, ref objectMissing);
         }
 
         public static object Run(object objectWord, ref string stringMessage, params object[] objectParameters)

@@ -53,5 +53,59 @@ namespace Symenex.Ribbon.Common.Tests
 
             Assert.Equal(stringExpected, Helpers.ResolveFilePathParameter(@"Help\Guide.pdf"));
         }
+
+        [Fact]
+        public void GetHelpDirectoryTriesThePathBesideTheLibraryThenOneLevelUp()
+        {
+            HelpSystem helpSystem = new HelpSystem();
+            string stringBeside = Path.Combine(_stringLibraryFolder, "HelpBeside");
+            string stringAbove = Path.Combine(Directory.GetParent(_stringLibraryFolder).FullName, "HelpAbove");
+            Directory.CreateDirectory(stringBeside);
+            Directory.CreateDirectory(stringAbove);
+
+            Assert.Equal(stringBeside, helpSystem.GetHelpDirectory(stringBeside).FullName);
+            Assert.Equal(stringBeside, helpSystem.GetHelpDirectory("HelpBeside").FullName);
+            Assert.Equal(stringAbove, helpSystem.GetHelpDirectory("HelpAbove").FullName);
+            Assert.Null(helpSystem.GetHelpDirectory("HelpNowhere"));
+            Assert.Null(helpSystem.GetHelpDirectory("/HelpNowhere/Rooted"));
+            Assert.Null(helpSystem.GetHelpDirectory("Help\0Bad"));
+        }
+
+        [Fact]
+        public void LaunchExpandsAndResolvesAPathBeforeStartingIt()
+        {
+            // Mono starts only executable files, so a script stands for the help document.
+            string stringFolder = Path.Combine(Directory.GetParent(_stringLibraryFolder).FullName, "LaunchTest");
+            string stringStarted = Path.Combine(stringFolder, "started");
+            Directory.CreateDirectory(stringFolder);
+            File.Delete(stringStarted);
+            File.WriteAllText(Path.Combine(stringFolder, "open.sh"), "#!/bin/sh\ntouch \"" + stringStarted + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(stringFolder, "open.sh") + "\"").WaitForExit();
+            Environment.SetEnvironmentVariable("LAUNCH_TEST_FOLDER", "LaunchTest");
+
+            new Helpers().Launch(@"%LAUNCH_TEST_FOLDER%\open.sh");
+
+            for (int intWait = 0; intWait < 50 && !File.Exists(stringStarted); intWait++)
+                Thread.Sleep(100);
+            Assert.True(File.Exists(stringStarted));
+        }
+
+        [Fact]
+        public void ActiveDocumentExistsOnlyForWordWithDocuments()
+        {
+            Helpers helpers = new Helpers();
+            Microsoft.Office.Interop.Word.Application application = Fixtures.NewApplication(0);
+
+            helpers.Word = "not Word";
+            Assert.Null(helpers.Word);
+            Assert.False(helpers.ActiveDocumentExists());
+
+            helpers.Word = application;
+            Assert.Same(application, helpers.Word);
+            Assert.False(helpers.ActiveDocumentExists());
+
+            Fixtures.AddDocument(application);
+            Assert.True(helpers.ActiveDocumentExists());
+        }
     }
 }

@@ -66,5 +66,30 @@ namespace Symenex.Ribbon.Common.Tests
 
             Assert.Equal(new Size(16, 16), image.Size);
         }
+
+        [Fact]
+        public void FoundImageIsCachedAndResized()
+        {
+            SaveImage("CacheBlue.bmp", 8, 8, Color.Blue);
+
+            Image image = Helpers.GetImage("CacheBlue.bmp", false);
+
+            Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)image).GetPixel(1, 1).ToArgb());
+            Assert.Same(image, Helpers.GetImage("CacheBlue.bmp", false));
+            Assert.Equal(new Size(32, 24), Helpers.ResizeImage(image, 32, 24).Size);
+        }
+
+        [Fact]
+        public void FaceIdRestoresTheButtonsFaceId()
+        {
+            Microsoft.Office.Interop.Word.Application application = Fixtures.NewApplication(1);
+            Microsoft.Office.Core.CommandBarButton commandBarButton = (Microsoft.Office.Core.CommandBarButton)application.CommandBars[0].Controls[0];
+            commandBarButton.FaceId = 12;
+
+            Image image = Helpers.GetImage(application, "59", false);
+
+            Assert.NotNull(image);
+            Assert.Equal(12, commandBarButton.FaceId);
+        }
     }
 }
