@@ -24,7 +24,7 @@ namespace Symenex.Ribbon.Common.Tests
             List<string> listItems = new List<string>();
 
             // ContextMenu.Show is modal: once the menu is up, its items are read and it is closed
-            // on its own thread.
+            // on its own thread, through the Hide method Mono's ContextMenu keeps internal.
             Thread thread = new Thread(() =>
             {
                 for (int intWait = 0; intWait < 100 && System.Windows.Forms.Application.OpenForms.Count == 0; intWait++)
