@@ -11,8 +11,8 @@ using Xunit;
 namespace Symenex.Ribbon.Common.Tests
 {
     /// <summary>
-    /// A .NET server as links.xml names it: Word, Document, AutoRefresh and AllowUIUpdates are set
-    /// on it before each call.
+    /// A .NET server as links.xml names it: Word, Document and AutoRefresh are set on it before each
+    /// call.
     /// </summary>
     public class TestServer
     {
@@ -31,7 +31,6 @@ namespace Symenex.Ribbon.Common.Tests
         public object Word { get; set; }
         public object Document { get; set; }
         public bool AutoRefresh { get; set; }
-        public bool AllowUIUpdates { get; set; }
 
         public string Greet(string stringName)
         {
@@ -98,18 +97,6 @@ namespace Symenex.Ribbon.Common.Tests
         {
             stringMessage = string.Empty;
             return Helpers.ExecuteCallback(objectParameters, objectWord, ref stringMessage);
-        }
-
-        /// <summary>
-        /// A folder of its own beside the library, removed when the test is done with it.
-        /// </summary>
-        public static string NewFolder(string stringName)
-        {
-            string stringFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, stringName);
-            if (Directory.Exists(stringFolder))
-                Directory.Delete(stringFolder, true);
-            Directory.CreateDirectory(stringFolder);
-            return stringFolder;
         }
     }
 }
