@@ -575,7 +575,7 @@ namespace Symenex.Ribbon.Common
                                         object objectMissing = System.Type.Missing;
                                         object objectVisible = true;
 
-                                        ((Microsoft.Office.Interop.Word.Application)objectWord).Documents.Add(ref objectMissing, ref objectMissing, ref objectMissing, ref objectVisible);
+                                        documentWork = ((Microsoft.Office.Interop.Word.Application)objectWord).Documents.Add(ref objectMissing, ref objectMissing, ref objectMissing, ref objectVisible);
                                         System.Threading.Thread.Sleep(500);
                                         documentWork.Activate();
                                         System.Windows.Forms.Application.DoEvents();
@@ -1450,7 +1450,7 @@ namespace Symenex.Ribbon.Common
                                         object objectMissing = System.Type.Missing;
                                         object objectVisible = true;
 
-                                        ((Microsoft.Office.Interop.Word.Application)objectWord).Documents.Add(ref objectMissing, ref objectMissing, ref objectMissing, ref objectVisible);
+                                        documentWork = ((Microsoft.Office.Interop.Word.Application)objectWord).Documents.Add(ref objectMissing, ref objectMissing, ref objectMissing, ref objectVisible);
                                         System.Threading.Thread.Sleep(500);
                                         documentWork.Activate();
                                         System.Windows.Forms.Application.DoEvents();

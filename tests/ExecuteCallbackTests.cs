@@ -170,6 +170,14 @@ namespace Symenex.Ribbon.Common.Tests
 
             Fixtures.Run(application, ref stringMessage, "boxClient", "onChange", "42");
             Assert.Equal("Client#Id#42|Main|Street#1 a", Fixtures.Run(application, ref stringMessage, "btnAddress", "onAction"));
+
+            // The group "forcenewdocument" opens a new document and leaves it active, also when
+            // no document was open.
+            Fixtures.Run(application, ref stringMessage, "boxNewDocument", "onChange", "x");
+            Assert.Equal("Document2", application.ActiveDocument.Name);
+            Application applicationEmpty = Fixtures.NewApplication(0);
+            Fixtures.Run(applicationEmpty, ref stringMessage, "boxNewDocument", "onChange", "x");
+            Assert.Equal("Document1", applicationEmpty.ActiveDocument.Name);
         }
 
         [Fact]
@@ -183,6 +191,11 @@ namespace Symenex.Ribbon.Common.Tests
 
             Assert.Equal("switched", objectResult);
             Assert.Equal("custom:CustomTab mso:TabHome ", ribbon.stringActivated);
+
+            // The ribbon variant leaves the document that "forcenewdocument" opens active too.
+            Application application = Fixtures.NewApplication(0);
+            Helpers.ExecuteCallback(new object[] { "boxNewDocument", "onChange", "x" }, application, ref stringMessage, ribbon, ref refreshUI, false);
+            Assert.Equal("Document1", application.ActiveDocument.Name);
         }
 
         [Fact]
