@@ -390,7 +390,7 @@ namespace Symenex.Ribbon.Common
                             if (stringBuilder.Length > 0)
                                 stringBuilder.Append(", ");
 
-                            stringBuilder.Append(objectParameters[i].ToString());
+                            stringBuilder.Append(objectParameters[i]);
                         }
                         stringInfo = stringBuilder.ToString();
                     }
@@ -427,7 +427,7 @@ namespace Symenex.Ribbon.Common
                             if (stringBuilder.Length > 0)
                                 stringBuilder.Append(", ");
 
-                            stringBuilder.Append(objectParameters[i].ToString());
+                            stringBuilder.Append(objectParameters[i]);
                         }
                         stringInfo = stringBuilder.ToString();
                     }
@@ -595,7 +595,7 @@ namespace Symenex.Ribbon.Common
 
                                         System.Collections.SortedList sortedListKeyValues = _sortedListGroups.Values[_sortedListGroups.IndexOfKey(stringGroupKey)];
 
-                                        string stringValueParameter = objectParameters[2].ToString();
+                                        string stringValueParameter = System.Convert.ToString(objectParameters[2]);
 
                                         // With both VariableGroup and VariableName set, the stored
                                         // value becomes "group#name#value". For example, "Client",
@@ -1251,7 +1251,7 @@ namespace Symenex.Ribbon.Common
                         if (stringBuilder.Length > 0)
                             stringBuilder.Append(", ");
 
-                        stringBuilder.Append(objectParameters[i].ToString());
+                        stringBuilder.Append(objectParameters[i]);
                     }
                     stringInfo = stringBuilder.ToString();
                 }
@@ -1286,7 +1286,7 @@ namespace Symenex.Ribbon.Common
                         if (stringBuilder.Length > 0)
                             stringBuilder.Append(", ");
 
-                        stringBuilder.Append(objectParameters[i].ToString());
+                        stringBuilder.Append(objectParameters[i]);
                     }
                     stringInfo = stringBuilder.ToString();
                 }
@@ -1469,7 +1469,7 @@ namespace Symenex.Ribbon.Common
 
                                         System.Collections.SortedList sortedListKeyValues = _sortedListGroups.Values[_sortedListGroups.IndexOfKey(stringGroupKey)];
 
-                                        string stringValueParameter = objectParameters[2].ToString();
+                                        string stringValueParameter = System.Convert.ToString(objectParameters[2]);
 
                                         // With both VariableGroup and VariableName set, the stored
                                         // value becomes "group#name#value". For example, "Client",

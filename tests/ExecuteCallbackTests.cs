@@ -69,6 +69,9 @@ namespace Symenex.Ribbon.Common.Tests
 
             Assert.Equal("Hello Ann from Document1", objectResult);
             Assert.Equal(string.Empty, stringMessage);
+
+            // A null value among the parameters is passed on to the method as null.
+            Assert.Equal("Hello  from Document1", Fixtures.Run(application, ref stringMessage, "btnGreet", "onAction", null));
         }
 
         [Fact]
@@ -171,6 +174,10 @@ namespace Symenex.Ribbon.Common.Tests
             Fixtures.Run(application, ref stringMessage, "boxClient", "onChange", "42");
             Assert.Equal("Client#Id#42|Main|Street#1 a", Fixtures.Run(application, ref stringMessage, "btnAddress", "onAction"));
 
+            // A null value is kept as an empty member.
+            Fixtures.Run(application, ref stringMessage, "boxStreet", "onChange", null);
+            Assert.Equal("Client#Id#42|", Fixtures.Run(application, ref stringMessage, "btnAddress", "onAction"));
+
             // The group "forcenewdocument" opens a new document and leaves it active, also when
             // no document was open.
             Fixtures.Run(application, ref stringMessage, "boxNewDocument", "onChange", "x");
@@ -192,9 +199,10 @@ namespace Symenex.Ribbon.Common.Tests
             Assert.Equal("switched", objectResult);
             Assert.Equal("custom:CustomTab mso:TabHome ", ribbon.stringActivated);
 
-            // The ribbon variant leaves the document that "forcenewdocument" opens active too.
+            // The ribbon variant takes a null value too, and leaves the document that
+            // "forcenewdocument" opens active.
             Application application = Fixtures.NewApplication(0);
-            Helpers.ExecuteCallback(new object[] { "boxNewDocument", "onChange", "x" }, application, ref stringMessage, ribbon, ref refreshUI, false);
+            Helpers.ExecuteCallback(new object[] { "boxNewDocument", "onChange", null }, application, ref stringMessage, ribbon, ref refreshUI, false);
             Assert.Equal("Document1", application.ActiveDocument.Name);
         }
 
