@@ -2252,7 +2252,7 @@ namespace Symenex.Ribbon.Common
                 if (constructorParameters != null)
                 {
                     for (int intParameter = 0; intParameter < constructorParameters.Length; intParameter++)
-                        stringBuilder.AppendLine($"Parameter({intParameter})[{constructorParameters[intParameter].GetType().Name}] ->  + {constructorParameters[intParameter].ToString()}");
+                        stringBuilder.AppendLine($"Parameter({intParameter})[{constructorParameters[intParameter]?.GetType().Name}] ->  + {constructorParameters[intParameter]}");
                 }
 
                 while (ex != null)
@@ -2936,7 +2936,7 @@ namespace Symenex.Ribbon.Common
                         {
                             try
                             {
-                                image = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(stringResourceName));
+                                image = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(arrayResourceNames[intName]));
                             }
                             catch(Exception ex)
                             { string stringMessage = ex.Message; }
