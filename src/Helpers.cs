@@ -791,8 +791,8 @@ namespace Symenex.Ribbon.Common
                                         {
                                             try
                                             {
-                                                Helpers.eServerConstructorParameter intServerConstructorParameter = (Helpers.eServerConstructorParameter)System.Convert.ToInt32(stringConstructorValue);
-                                                switch (intServerConstructorParameter)
+                                                Helpers.eServerConstructorParameter serverConstructorParameter = (Helpers.eServerConstructorParameter)System.Convert.ToInt32(stringConstructorValue);
+                                                switch (serverConstructorParameter)
                                                 {
                                                     case Helpers.eServerConstructorParameter.WordApplication:
                                                         objectConstructorValues = new object[1] { objectWord };
@@ -1090,8 +1090,8 @@ namespace Symenex.Ribbon.Common
                                                     // means fewer than two such frames, and only then
                                                     // does a type whose name contains "managersds" get
                                                     // its pending messages pumped.
-                                                    string[] splitDocumentName = Environment.StackTrace.Split(new string[] { "_InvokeMethodFast" }, 3, StringSplitOptions.RemoveEmptyEntries);
-                                                    if (splitDocumentName != null && splitDocumentName.Length < 3 && stringType.ToLower().Contains("managersds"))
+                                                    string[] splitStackTrace = Environment.StackTrace.Split(new string[] { "_InvokeMethodFast" }, 3, StringSplitOptions.RemoveEmptyEntries);
+                                                    if (splitStackTrace != null && splitStackTrace.Length < 3 && stringType.ToLower().Contains("managersds"))
                                                     {
                                                         System.Windows.Forms.Application.DoEvents();
                                                     }
@@ -1657,8 +1657,8 @@ namespace Symenex.Ribbon.Common
                                         {
                                             try
                                             {
-                                                Helpers.eServerConstructorParameter intServerConstructorParameter = (Helpers.eServerConstructorParameter)System.Convert.ToInt32(stringConstructorValue);
-                                                switch (intServerConstructorParameter)
+                                                Helpers.eServerConstructorParameter serverConstructorParameter = (Helpers.eServerConstructorParameter)System.Convert.ToInt32(stringConstructorValue);
+                                                switch (serverConstructorParameter)
                                                 {
                                                     case Helpers.eServerConstructorParameter.WordApplication:
                                                         objectConstructorValues = new object[1] { objectWord };
@@ -1941,8 +1941,8 @@ namespace Symenex.Ribbon.Common
                                                     // into at most three parts. Pumping happens only for
                                                     // types whose name contains "managersds" when fewer
                                                     // than two such frames are present.
-                                                    string[] splitDocumentName = Environment.StackTrace.Split(new string[] { "_InvokeMethodFast" }, 3, StringSplitOptions.RemoveEmptyEntries);
-                                                    if (splitDocumentName != null && splitDocumentName.Length < 3 && stringType.ToLower().Contains("managersds"))
+                                                    string[] splitStackTrace = Environment.StackTrace.Split(new string[] { "_InvokeMethodFast" }, 3, StringSplitOptions.RemoveEmptyEntries);
+                                                    if (splitStackTrace != null && splitStackTrace.Length < 3 && stringType.ToLower().Contains("managersds"))
                                                     {
                                                         System.Windows.Forms.Application.DoEvents();
                                                     }
@@ -2055,12 +2055,12 @@ namespace Symenex.Ribbon.Common
                     if (!String.IsNullOrEmpty(stringCurrentLocation))
                     {
                         // In most cases this will work
-                        System.Text.StringBuilder assemblyDirectory = new StringBuilder();
-                        assemblyDirectory.Append(stringCurrentLocation);
-                        assemblyDirectory.Append(@"\");
-                        assemblyDirectory.Append(stringAssemblyName);
+                        System.Text.StringBuilder assemblyPath = new StringBuilder();
+                        assemblyPath.Append(stringCurrentLocation);
+                        assemblyPath.Append(@"\");
+                        assemblyPath.Append(stringAssemblyName);
 
-                        if (!System.IO.File.Exists(assemblyDirectory.ToString()))
+                        if (!System.IO.File.Exists(assemblyPath.ToString()))
                         {
                             // In some cases the current directory must be searched
                             DirectoryInfo currentDirectory = new DirectoryInfo(stringCurrentLocation);
@@ -2081,7 +2081,7 @@ namespace Symenex.Ribbon.Common
                         }
                         else
                         {
-                            stringAssemblyName = assemblyDirectory.ToString();
+                            stringAssemblyName = assemblyPath.ToString();
                         }
                     }
                 }
@@ -2580,25 +2580,25 @@ namespace Symenex.Ribbon.Common
             System.Drawing.Rectangle rec = new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height);
             BitmapData bmpData = bmp.LockBits(rec, ImageLockMode.ReadWrite, bmp.PixelFormat);
 
-            int byteManagerPorPixel = 0;
+            int bytesPerPixel = 0;
 
             switch (bmp.PixelFormat)
             {
                 case PixelFormat.Format24bppRgb:
-                    byteManagerPorPixel = 3;
+                    bytesPerPixel = 3;
                     break;
                 case PixelFormat.Format32bppPArgb:
                 case PixelFormat.Format32bppArgb:
-                    byteManagerPorPixel = 4;
+                    bytesPerPixel = 4;
                     break;
                 case PixelFormat.Format32bppRgb:
-                    byteManagerPorPixel = 4;
+                    bytesPerPixel = 4;
                     break;
                 case PixelFormat.Format48bppRgb:
-                    byteManagerPorPixel = 6;
+                    bytesPerPixel = 6;
                     break;
                 case PixelFormat.Format64bppPArgb: case PixelFormat.Format64bppArgb:
-                    byteManagerPorPixel = 8;
+                    bytesPerPixel = 8;
                     break;
             }
 
@@ -2613,9 +2613,9 @@ namespace Symenex.Ribbon.Common
             // Each pixel's offset is its row times the stride plus its column, so the padding at
             // the end of a row is skipped. Formats not in the switch have no step and are left as
             // they are.
-            for (int intPixel = 0; byteManagerPorPixel > 0 && intPixel < bmp.Width * bmp.Height; intPixel++)
+            for (int intPixel = 0; bytesPerPixel > 0 && intPixel < bmp.Width * bmp.Height; intPixel++)
             {
-                int i = (intPixel / bmp.Width) * bmpData.Stride + (intPixel % bmp.Width) * byteManagerPorPixel;
+                int i = (intPixel / bmp.Width) * bmpData.Stride + (intPixel % bmp.Width) * bytesPerPixel;
                 switch (bmp.PixelFormat)
                 {
                     case PixelFormat.Format48bppRgb:
@@ -2806,14 +2806,14 @@ namespace Symenex.Ribbon.Common
                 if (stringImage.StartsWith("\\"))
                     stringImage = stringImage.TrimStart('\\');
 
-                string stingPath = string.Empty;
+                string stringPathRoot = string.Empty;
                 if (stringImage.Trim().Length > 0)
-                    stingPath = Path.GetPathRoot(stringImage);
+                    stringPathRoot = Path.GetPathRoot(stringImage);
 
                 // A relative name is looked up in the last folder where an image was found, then
                 // by a recursive search of the application base directory, which also updates that
                 // remembered folder, then next to this assembly.
-                if (stingPath.Length == 0)
+                if (stringPathRoot.Length == 0)
                 {
                     string stringFilename = System.IO.Path.GetFileName(stringImage);
 
@@ -3161,9 +3161,9 @@ namespace Symenex.Ribbon.Common
                             throw ex;
                         }
                     }
-                    catch (System.Exception ex2)
+                    catch (System.Exception ex)
                     {
-                        stringReferenceMessage = stringReferenceMessage + arrayAssemblyNames[intPosition].Name + ":" + ex2.Message + System.Environment.NewLine;
+                        stringReferenceMessage = stringReferenceMessage + arrayAssemblyNames[intPosition].Name + ":" + ex.Message + System.Environment.NewLine;
                     }
                 }
                 if (stringReferenceMessage.Length > 0)
@@ -3172,9 +3172,9 @@ namespace Symenex.Ribbon.Common
                 }
                 objectResult = assemblyInstance;
             }
-            catch (System.Exception ex3)
+            catch (System.Exception ex)
             {
-                throw new System.Exception(ex3.Message, ex3);
+                throw new System.Exception(ex.Message, ex);
             }
             return objectResult;
         }
