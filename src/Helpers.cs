@@ -839,7 +839,7 @@ namespace Symenex.Ribbon.Common
                                                             // conversion failure leaves the slot null.
                                                             objectParametersValues[intParameterValue] = System.Convert.ChangeType(boolForceCache, System.Type.GetType(arrayStringParameterType[intParameterValue].ToString()));
                                                         }
-                                                        catch (System.Exception ex) { string stringMessage = ex.Message; }
+                                                        catch { }
                                                     break;
                                                 case "variable":
                                                     if (objectParameters.Length > intParameter)
@@ -849,7 +849,7 @@ namespace Symenex.Ribbon.Common
                                                             {
                                                                 objectParametersValues[intParameterValue] = System.Convert.ChangeType(objectParameters[intParameter], System.Type.GetType(arrayStringParameterType[intParameterValue].ToString()));
                                                             }
-                                                            catch (System.Exception ex) { string stringMessage = ex.Message; }
+                                                            catch { }
                                                             intParameter++;
                                                         }
                                                     break;
@@ -1705,7 +1705,7 @@ namespace Symenex.Ribbon.Common
                                                             // failure leaves the slot null.
                                                             objectParametersValues[intParameterValue] = System.Convert.ChangeType(boolForceCache, System.Type.GetType(arrayStringParameterType[intParameterValue].ToString()));
                                                         }
-                                                        catch (System.Exception ex) { string stringMessage = ex.Message; }
+                                                        catch { }
                                                     break;
                                                 case "variable":
                                                     if (objectParameters.Length > intParameter)
@@ -1715,7 +1715,7 @@ namespace Symenex.Ribbon.Common
                                                             {
                                                                 objectParametersValues[intParameterValue] = System.Convert.ChangeType(objectParameters[intParameter], System.Type.GetType(arrayStringParameterType[intParameterValue].ToString()));
                                                             }
-                                                            catch (System.Exception ex) { string stringMessage = ex.Message; }
+                                                            catch { }
                                                             intParameter++;
                                                         }
                                                     break;
@@ -2141,17 +2141,17 @@ namespace Symenex.Ribbon.Common
 
                             #region Search for file in BaseDirectory
 
-                            stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".dll"; ;
+                            stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".dll";
                             if (!File.Exists(stringAssemblyFile))
                             {
-                                stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".exe"; ;
+                                stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".exe";
                                 if (!File.Exists(stringAssemblyFile))
                                     stringAssemblyFile = string.Empty;
                             }
 
                             #endregion
 
-                            #region Load it from file  from file
+                            #region Load it from file
 
                             if (stringAssemblyFile.Length > 0)
                                 System.Reflection.Assembly.LoadFrom(stringAssemblyFile);
@@ -2372,17 +2372,17 @@ namespace Symenex.Ribbon.Common
 
                             #region Search for file in BaseDirectory
 
-                            stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".dll"; ;
+                            stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".dll";
                             if (!File.Exists(stringAssemblyFile))
                             {
-                                stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".exe"; ;
+                                stringAssemblyFile = Path.GetDirectoryName(stringAssemblyName) + @"\" + arrayAssemblyNames[intPosition].Name + ".exe";
                                 if (!File.Exists(stringAssemblyFile))
                                     stringAssemblyFile = string.Empty;
                             }
 
                             #endregion
 
-                            #region Load it from file  from file
+                            #region Load it from file
 
                             if (stringAssemblyFile.Length > 0)
                                 Helpers.LoadType(appDomain, stringAssemblyFile, string.Empty);
@@ -2461,8 +2461,7 @@ namespace Symenex.Ribbon.Common
                 typeParametersTypes[i] = null;
                 try
                 {
-                    Type tworker = System.Type.GetType(stringParametersTypes[i].ToString().Trim());
-                    typeParametersTypes[i] = tworker;
+                    typeParametersTypes[i] = System.Type.GetType(stringParametersTypes[i].ToString().Trim());
                 }
                 catch
                 {
@@ -2938,8 +2937,8 @@ namespace Symenex.Ribbon.Common
                             {
                                 image = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(arrayResourceNames[intName]));
                             }
-                            catch(Exception ex)
-                            { string stringMessage = ex.Message; }
+                            catch
+                            { }
                             break;
                         }
                     }
@@ -2954,16 +2953,16 @@ namespace Symenex.Ribbon.Common
 
                             image = new Bitmap((System.Drawing.Bitmap)resourceManager.GetObject(stringImage));
                         }
-                        catch (Exception ex)
-                        { string stringMessage = ex.Message; }
+                        catch
+                        { }
                         if (image == null)
                         {
                             try
                             {
                                 image = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(@"Symenex.Load.Images.NoImageAction.bmp"));
                             }
-                            catch (Exception ex)
-                            { string stringMessage = ex.Message; }
+                            catch
+                            { }
                         }
                     }
 
@@ -3532,7 +3531,7 @@ namespace Symenex.Ribbon.Common
                                         switch (arrayFontParameters.Length)
                                         {
                                             case 2:
-                                                objectPropertyValues[0] = new System.Drawing.Font(arrayFontParameters[0].ToString(), (float)System.Convert.ToSingle(arrayFontParameters[1]));
+                                                objectPropertyValues[0] = new System.Drawing.Font(arrayFontParameters[0].ToString(), System.Convert.ToSingle(arrayFontParameters[1]));
                                                 break;
                                             case 3:
                                                 System.Drawing.FontStyle fontAttribute = System.Drawing.FontStyle.Regular;
@@ -3547,7 +3546,7 @@ namespace Symenex.Ribbon.Common
                                                 else
                                                             if (arrayFontParameters[2].ToString() == "Underline")
                                                     fontAttribute = System.Drawing.FontStyle.Underline;
-                                                objectPropertyValues[0] = new System.Drawing.Font(arrayFontParameters[0].ToString(), (float)System.Convert.ToSingle(arrayFontParameters[1]), fontAttribute);
+                                                objectPropertyValues[0] = new System.Drawing.Font(arrayFontParameters[0].ToString(), System.Convert.ToSingle(arrayFontParameters[1]), fontAttribute);
                                                 break;
                                         }
                                     }
